@@ -11,6 +11,8 @@ namespace ZalviTro.Outlook
     {
         internal RibbonTab nr_addins;
         internal RibbonGroup nr_emails;
+        internal RibbonButton nr_send;
+        internal RibbonMenu email_list;
         private System.ComponentModel.IContainer components;
         internal RibbonSeparator separator;
         internal RibbonToggleButton openNotify;

@@ -9,6 +9,8 @@ namespace ZalviTro.Outlook {
     internal sealed partial class Globals {
         private static Microsoft.Office.Tools.Outlook.Factory _factory;
 
+        private static Addin _Addin;
+
         private static ThisRibbonCollection _ThisRibbonCollection;
 
         private static ThisFormRegionCollection _ThisFormRegionCollection;

@@ -1,0 +1,111 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.Office.Tools.Ribbon;
+using Xunit;
+using ZalviTro.Outlook.Lib;
+
+namespace ZalviTro.Outlook.Tests
+{
+    [Collection("addin")]
+    public class JobTests
+    {
+        private readonly AddinFixture addin;
+
+        public JobTests(AddinFixture addin) { this.addin = addin; }
+
+        [Fact]
+        public void StartsWithStoredCredentialsAndShowsItsRibbon()
+        {
+            Assert.Empty(addin.StartDialogs);
+            Assert.Equal("Send and Track", addin.Control<RibbonButton>("nr_send").Label);
+            Assert.Equal("Email Templates", addin.Control<RibbonMenu>("email_list").Label);
+        }
+
+        [Fact]
+        public void TemplateMenuListsTheConversationTemplates()
+        {
+            var menu = addin.Control<RibbonMenu>("email_list");
+            menu.PerformItemsLoading();
+            string[] labels = null;
+            for (var i = 0; i < 50 && (labels == null || labels.Contains("Loading")); i++, Thread.Sleep(100))
+                labels = menu.Items.ToList().Select(b => b.Label).OrderBy(l => l).ToArray();
+            Assert.Equal(new[] { "Pricing", "Q&A follow-up", "Welcome" }, labels);
+        }
+
+        [Fact]
+        public void PickingATemplateFillsTheMail()
+        {
+            ClickTemplate("Pricing");
+            var template = addin.Data["emails"].Single(e => (int)e["email_id"] == 3);
+            Assert.Equal("Plans & pricing", addin.Mail.Subject);
+            Assert.Equal((string)template["email_content_text"], addin.Mail.Body);
+            Assert.Equal((string)template["email_content_html"], addin.Mail.HTMLBody);
+        }
+
+        [Fact]
+        public void SendAndTrackSendsShortLinksAndRecordsTheToggles()
+        {
+            Settings.NotifyOnOpen = true;
+            Settings.NotifyOnClick = false;
+            ClickTemplate("Q&A follow-up");
+            var mail = addin.Mail;
+            mail.Recipients.Add("bob@example.net");
+
+            Assert.Empty(AddinFixture.WithDialogs(addin.Control<RibbonButton>("nr_send").PerformClick));
+
+            Assert.NotSame(mail, addin.Mail);
+            Assert.Contains($"http://127.0.0.1:{addin.Port}/t/", mail.HTMLBody);
+            Assert.DoesNotContain("https://www.example.com/faq", mail.HTMLBody + mail.Body);
+            var linked = addin.Service.LinkedEmails.Last();
+            Assert.Equal("bob@example.net", (string)linked["linked_email_recipient"]);
+            Assert.Equal(mail.HTMLBody, (string)linked["linked_email_html"]);
+            Assert.True((bool)linked["sent"]);
+            Assert.True((bool)linked["notify_on_open"]);
+            Assert.False((bool)linked["notify_on_click"]);
+        }
+
+        [Fact]
+        public void ToggleIsStoredAndComesBackInANewRibbon()
+        {
+            var toggle = addin.Control<RibbonToggleButton>("openNotify");
+            var before = toggle.Checked;
+            toggle.PerformClick();
+
+            Assert.Contains($"notifyopen={!before}", File.ReadAllLines(Path.Combine(Settings.SavePath, "userinfo.ini")));
+            var ribbon = new EmailSelector();
+            Assert.Equal(!before, ribbon.Tabs[0].Groups[0].Items.OfType<RibbonToggleButton>().Single(t => t.Name == "openNotify").Checked);
+        }
+
+        [Fact]
+        public void SignInRefusesAWrongPasswordAndStoresARightOne()
+        {
+            var account = addin.Data["accounts"][0];
+            using (var form = new AuthForm())
+            {
+                form.Show();
+                form.Controls["username"].Text = (string)account["username"];
+                form.Controls["password"].Text = "wrong";
+                ((Button)form.Controls["login_button"]).PerformClick();
+                Assert.Equal("Invalid credentials. Please try again.", form.Controls["info_label"].Text);
+                Assert.True(form.Visible);
+
+                form.Controls["password"].Text = (string)account["password"];
+                ((Button)form.Controls["login_button"]).PerformClick();
+                Assert.Equal(addin.Credentials, Settings.BasicAuthInfo);
+                Assert.False(form.Visible);
+            }
+        }
+
+        private void ClickTemplate(string label)
+        {
+            var menu = addin.Control<RibbonMenu>("email_list");
+            for (var i = 0; i < 50 && !menu.Items.ToList().Any(b => b.Label == label); i++)
+                Thread.Sleep(100);
+            ((RibbonButton)menu.Items.ToList().First(b => b.Label == label)).PerformClick();
+        }
+    }
+}
