@@ -48,7 +48,7 @@ namespace ZalviTro.Outlook.Tests
             Application = new Outlook.Application("16.0.0.0", "me@zalvitro.test");
             Addin = new Addin(new Factory(), Application);
             StartDialogs = WithDialogs(Addin.Start);
-            Addin.Ribbon?.PerformLoad();
+            Addin.Ribbon.PerformLoad();
         }
 
         public int Port { get; }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -28,12 +29,8 @@ namespace ZalviTro.Outlook.Tests
         [Fact]
         public void TemplateMenuListsTheConversationTemplates()
         {
-            var menu = addin.Control<RibbonMenu>("email_list");
-            menu.PerformItemsLoading();
-            string[] labels = null;
-            for (var i = 0; i < 50 && (labels == null || labels.Contains("Loading")); i++, Thread.Sleep(100))
-                labels = menu.Items.ToList().Select(b => b.Label).OrderBy(l => l).ToArray();
-            Assert.Equal(new[] { "Pricing", "Q&A follow-up", "Welcome" }, labels);
+            addin.Control<RibbonMenu>("email_list").PerformItemsLoading();
+            Assert.Equal(new[] { "Pricing", "Q&A follow-up", "Welcome" }, MenuItems().Select(b => b.Label).OrderBy(l => l));
         }
 
         [Fact]
@@ -102,10 +99,19 @@ namespace ZalviTro.Outlook.Tests
 
         private void ClickTemplate(string label)
         {
-            var menu = addin.Control<RibbonMenu>("email_list");
-            for (var i = 0; i < 50 && !menu.Items.ToList().Any(b => b.Label == label); i++)
+            ((RibbonButton)MenuItems().First(b => b.Label == label)).PerformClick();
+        }
+
+        // The menu's items once the templates are in: the fetch after Load runs on another thread.
+        private List<RibbonControl> MenuItems()
+        {
+            var items = addin.Control<RibbonMenu>("email_list").Items.ToList();
+            for (var i = 0; i < 50 && !items.Any(b => b.Label != "Loading"); i++)
+            {
                 Thread.Sleep(100);
-            ((RibbonButton)menu.Items.ToList().First(b => b.Label == label)).PerformClick();
+                items = addin.Control<RibbonMenu>("email_list").Items.ToList();
+            }
+            return items;
         }
     }
 }
