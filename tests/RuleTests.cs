@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Microsoft.Office.Tools.Ribbon;
@@ -50,6 +51,8 @@ namespace ZalviTro.Outlook.Tests
                 Settings.BasicAuthInfo = addin.Credentials;
             }
 
+            var records = new List<EmailRecord>();
+            Assert.Equal(-1, Request.GetEmailPage(0, 0, ref records));
             Assert.Equal(EmailContent.Null, Request.GetEmailContent(999));
             Assert.ThrowsAny<Exception>(() => Request.ShortenContent(
                 new LinkedEmailData("label", "me@zalvitro.test", null, "subject", new EmailContent("<p>hi</p>", "hi"))));

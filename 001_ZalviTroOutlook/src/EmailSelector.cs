@@ -37,20 +37,24 @@ namespace ZalviTro.Outlook
         }
 
         /// <summary>
-        /// Being async void, an exception thrown inside the task is not returned to OnLoad.
+        /// Being async void, an exception is not returned to OnLoad, so it is logged here.
         /// </summary>
         private async void AddNewItems()
         {
-            await System.Threading.Tasks.Task.Run(() =>
+            try
             {
-                // Runs on a thread-pool thread, so the clear and the adds below touch the ribbon
-                // menu off the thread that raised OnLoad.
-                var emails = Request.GetEmails(0);
+                // Only the fetch runs on a thread-pool thread; the clear and the adds below touch
+                // the ribbon menu back on the thread that raised OnLoad.
+                var emails = await System.Threading.Tasks.Task.Run(() => Request.GetEmails(0));
                 // Clearing here drops the known records added by OnLoad and the "Loading"
                 // placeholder, so the list ends up holding only what GetEmails returned.
                 this.email_list.Items.Clear();
                 this.AddItemsToList(emails);
-            });
+            }
+            catch (Exception e)
+            {
+                Log.Exception("Unable to load the email templates.", e);
+            }
         }
 
         /// <summary>
@@ -165,8 +169,8 @@ namespace ZalviTro.Outlook
 
                 var button = sender as RibbonButton;
 
-                // Fetch the email content.
-                var record = EmailRecord.AllRecords.Single(r => r.Name == button.Label);
+                // Fetch the email content of the record whose Id the button carries as its tag.
+                var record = EmailRecord.AllRecords.Single(r => r.Id == (int)button.Tag);
                 // The subject is HTML-decoded before it is set; the body parts are assigned as
                 // they are.
                 mailItem.Subject = System.Net.WebUtility.HtmlDecode(record.Subject);

@@ -27,10 +27,11 @@ namespace ZalviTro.Outlook {
         // Raises a dialog box to display the preview, if previews are enabled in the settings
         public static bool DisplayPreview(string previewContent) {
             if (Settings.PreviewSend) {
-                PreviewForm f = new PreviewForm(previewContent);
-                // Returns true when the user cancels the preview, meaning the send should be
-                // aborted; false when previews are off or the dialog closes any other way.
-                return f.ShowDialog() == DialogResult.Cancel;
+                using (PreviewForm f = new PreviewForm(previewContent)) {
+                    // Returns true when the user cancels the preview, meaning the send should be
+                    // aborted; false when previews are off or the dialog closes any other way.
+                    return f.ShowDialog() == DialogResult.Cancel;
+                }
             }
             return false;
         }
@@ -60,7 +61,7 @@ namespace ZalviTro.Outlook {
 
 
         public static string GetSender(Outlook.MailItem mail) {
-            var email = mail.SendUsingAccount?.SmtpAddress ?? mail.Sender?.Address ?? mail.Sender?.GetExchangeUser()?.PrimarySmtpAddress;
+            var email = mail.SendUsingAccount?.SmtpAddress ?? mail.Sender?.GetExchangeUser()?.PrimarySmtpAddress ?? mail.Sender?.Address;
             // Whitespace-only results count as missing and fall through to the session accounts.
             if (!string.IsNullOrWhiteSpace(email)) return email;
             // Takes the first account in the session that has a non-empty SMTP address, which may

@@ -13,7 +13,9 @@ namespace ZalviTro.Outlook.Lib {
       // A null result means the saved credentials no longer work; any other result skips the
       // dialog.
       if (Request.GetEmails(0) == null) {
-        return new AuthForm().ShowDialog();
+        using (var dialog = new AuthForm()) {
+          return dialog.ShowDialog();
+        }
       };
 
       return DialogResult.OK;

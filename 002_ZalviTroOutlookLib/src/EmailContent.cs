@@ -28,9 +28,9 @@ namespace ZalviTro.Outlook.Lib
 		
 		public override string ToString()
 		{
-			// Truncate already adds "..." on long text, so long parts show it twice. Throws if
-			// either part is null.
-			return $"Email Content - Text: {TextContent.Truncate(50)}..., HTML: {HTMLContent.Truncate(50)}...";
+			// Truncate already adds "..." on long text, so long parts show it twice. A null part
+			// shows empty.
+			return $"Email Content - Text: {TextContent?.Truncate(50)}..., HTML: {HTMLContent?.Truncate(50)}...";
 		}
 	}
 }

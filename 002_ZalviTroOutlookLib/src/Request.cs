@@ -33,7 +33,8 @@ namespace ZalviTro.Outlook.Lib
 				sortType = "ASC"
 			});
 			
-			if (result != null)
+			// An error answer of the API carries a "code" and no "result"; it counts as a failed call.
+			if (result?["result"] != null && result["result"].HasValues)
 			{
 				var rows = (JArray)result["result"]["results"];
 				for (var i = 0; i < rows.Count; i++)
@@ -145,8 +146,10 @@ namespace ZalviTro.Outlook.Lib
 				// does not the request goes out with an empty credential.
 				if (String.IsNullOrEmpty(Settings.BasicAuthInfo)) // If we don't already have the auth info (base64 encoded our credentials for "basic authentication"), open the authentication dialog.
 				{
-					AuthForm dialog = new AuthForm();
-					dialog.ShowDialog();
+					using (AuthForm dialog = new AuthForm())
+					{
+						dialog.ShowDialog();
+					}
 				}
 				
 				var endpointUrl = Settings.EndpointUrl.AddQueryString(new Dictionary<string, string>()
@@ -251,6 +254,7 @@ namespace ZalviTro.Outlook.Lib
 			catch (WebException e)
 			{
 				Log.Exception($"Unable to perform request. {e.Message} Response returned: {e.Response}.", e);
+				e.Response?.Close();
 				// Rethrown so Post's catch logs it again and converts it to null.
 				throw;
 			}

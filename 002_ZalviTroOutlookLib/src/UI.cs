@@ -14,9 +14,15 @@ namespace ZalviTro.Outlook.Lib
 		{
 			var prevCursor = Cursor.Current;
 			Cursor.Current = newCursor;
-			// If the action throws, the previous cursor is not restored.
-			action.Invoke();
-			Cursor.Current = prevCursor;
+			try
+			{
+				action.Invoke();
+			}
+			finally
+			{
+				// Restored even when the action throws.
+				Cursor.Current = prevCursor;
+			}
 		}
 	}
 }

@@ -1,7 +1,8 @@
 // Stand-in for Outlook's object model (Microsoft.Office.Interop.Outlook) and the VSTO add-in
 // runtime (Microsoft.Office.Tools.Outlook), which no registry serves. It holds one compose window;
 // its mail raises ItemSend on Send() and, unless a handler cancels, is delivered (printed) and a
-// new empty mail takes its place. No Exchange accounts or MAPI properties are kept.
+// new empty mail takes its place. An address entry may stand for an Exchange user; no MAPI
+// properties are kept.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -131,16 +132,26 @@ namespace Microsoft.Office.Interop.Outlook
 
     public class AddressEntry
     {
-        internal AddressEntry(string address) { Address = address; }
+        private readonly ExchangeUser exchangeUser;
+
+        // An Exchange user's entry has its directory name as Address.
+        public AddressEntry(string address, ExchangeUser exchangeUser = null)
+        {
+            Address = address;
+            this.exchangeUser = exchangeUser;
+        }
+
         public string Address { get; }
         public OlDisplayType DisplayType => OlDisplayType.olUser;
-        public OlAddressEntryUserType AddressEntryUserType => OlAddressEntryUserType.olSmtpAddressEntry;
+        public OlAddressEntryUserType AddressEntryUserType => exchangeUser == null
+            ? OlAddressEntryUserType.olSmtpAddressEntry : OlAddressEntryUserType.olExchangeUserAddressEntry;
         public PropertyAccessor PropertyAccessor { get; } = new PropertyAccessor();
-        public ExchangeUser GetExchangeUser() => null;
+        public ExchangeUser GetExchangeUser() => exchangeUser;
     }
 
     public class ExchangeUser
     {
+        public ExchangeUser(string primarySmtpAddress) { PrimarySmtpAddress = primarySmtpAddress; }
         public string PrimarySmtpAddress { get; }
     }
 

@@ -142,6 +142,8 @@ namespace ZalviTroService
         {
             var offset = (int?)request["offsetRecords"] ?? 0;
             var limit = (int?)request["limitRecords"] ?? Emails.Count;
+            if (limit < 1)
+                throw new ServiceError(400, "limitRecords must be at least 1.");
             var field = (string)request["sortField"] ?? "email_id";
             var sorted = Emails.OrderBy(e => e[field] as JValue);
             if (string.Equals((string)request["sortType"], "DESC", StringComparison.OrdinalIgnoreCase))
