@@ -64,6 +64,20 @@ namespace ZalviTro.Outlook.Tests
         public T Control<T>(string name) where T : RibbonControl =>
             Addin.Ribbon.Tabs[0].Groups[0].Items.OfType<T>().Single(c => c.Name == name);
 
+        // Runs the action with the given stored credential, then stores the account's again.
+        public void WithCredentials(string basicAuthInfo, Action action)
+        {
+            Settings.BasicAuthInfo = basicAuthInfo;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Settings.BasicAuthInfo = Credentials;
+            }
+        }
+
         // Runs the action, closing every dialog it opens; gives their titles.
         public static List<string> WithDialogs(Action action)
         {

@@ -42,15 +42,7 @@ namespace ZalviTro.Outlook.Tests
             Assert.NotEqual(loaded, menu.Items);
 
             // A failed fetch is logged, not thrown on that thread.
-            Settings.BasicAuthInfo = "d3Jvbmc6d3Jvbmc=";
-            try
-            {
-                LoadOnUiThread(out loaded, out fetched);
-            }
-            finally
-            {
-                Settings.BasicAuthInfo = addin.Credentials;
-            }
+            addin.WithCredentials("d3Jvbmc6d3Jvbmc=", () => LoadOnUiThread(out _, out _));
             Assert.Contains("ERROR Unable to load the email templates.", File.ReadAllText(Log.LogPath));
         }
 

@@ -41,15 +41,7 @@ namespace ZalviTro.Outlook.Tests
         [Fact]
         public void RequestErrorPaths()
         {
-            Settings.BasicAuthInfo = "d3Jvbmc6d3Jvbmc=";
-            try
-            {
-                Assert.Null(Request.GetEmails(0));
-            }
-            finally
-            {
-                Settings.BasicAuthInfo = addin.Credentials;
-            }
+            addin.WithCredentials("d3Jvbmc6d3Jvbmc=", () => Assert.Null(Request.GetEmails(0)));
 
             var records = new List<EmailRecord>();
             Assert.Equal(-1, Request.GetEmailPage(0, 0, ref records));
@@ -62,16 +54,11 @@ namespace ZalviTro.Outlook.Tests
         public void IniValueWithEqualsSignsReadsBackWhole()
         {
             Settings.PreviewSend = false;
-            Settings.BasicAuthInfo = "YWI6Yw==";
-            try
+            addin.WithCredentials("YWI6Yw==", () =>
             {
                 Assert.Equal("YWI6Yw==", Settings.BasicAuthInfo);
                 Assert.False(Settings.PreviewSend);
-            }
-            finally
-            {
-                Settings.BasicAuthInfo = addin.Credentials;
-            }
+            });
         }
 
         [Fact]

@@ -143,8 +143,7 @@ namespace Microsoft.Office.Interop.Outlook
 
         public string Address { get; }
         public OlDisplayType DisplayType => OlDisplayType.olUser;
-        public OlAddressEntryUserType AddressEntryUserType => exchangeUser == null
-            ? OlAddressEntryUserType.olSmtpAddressEntry : OlAddressEntryUserType.olExchangeUserAddressEntry;
+        public OlAddressEntryUserType AddressEntryUserType => OlAddressEntryUserType.olSmtpAddressEntry;
         public PropertyAccessor PropertyAccessor { get; } = new PropertyAccessor();
         public ExchangeUser GetExchangeUser() => exchangeUser;
     }
