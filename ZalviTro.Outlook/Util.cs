@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using ZalviTro.Outlook.Lib;
 using Microsoft.Office.Tools.Ribbon;
-using Microsoft.Exchange.WebServices.Data;
 
 namespace ZalviTro.Outlook {
     using Outlook = Microsoft.Office.Interop.Outlook;
@@ -40,7 +39,6 @@ namespace ZalviTro.Outlook {
             // Only the first recipient is examined: the loop returns or throws on its first pass,
             // so later recipients are ignored.
             foreach (Outlook.Recipient recip in recips) {
-                var service = new ExchangeService();
                 var na = recip.AddressEntry?.DisplayType;
                 if (na == Outlook.OlDisplayType.olDistList || na == Outlook.OlDisplayType.olPrivateDistList)
                     throw new Exception("Cannot send tracked emails to contact groups.");
