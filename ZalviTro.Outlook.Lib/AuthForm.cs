@@ -16,7 +16,7 @@ namespace ZalviTro.Outlook.Lib {
         using (var dialog = new AuthForm()) {
           return dialog.ShowDialog();
         }
-      };
+      }
 
       return DialogResult.OK;
     }

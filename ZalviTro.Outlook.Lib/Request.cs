@@ -197,9 +197,9 @@ namespace ZalviTro.Outlook.Lib
 			{
 				if (response != null && response.StatusCode == HttpStatusCode.OK)
 				{
-					using (Stream responseStreamdata = response.GetResponseStream())
+					using (Stream responseStream = response.GetResponseStream())
 					{
-						using (var reader = new StreamReader(responseStreamdata))
+						using (var reader = new StreamReader(responseStream))
 						{
 							return JToken.Parse(reader.ReadToEnd());
 						}

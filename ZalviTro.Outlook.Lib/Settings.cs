@@ -96,7 +96,7 @@ namespace ZalviTro.Outlook.Lib
 			// Unlike ReadSetting this does not create the file first, so it throws if no setting
 			// was ever read.
 			var newLines = File.ReadAllLines(FullPath);
-			var resized = false; // In case the setting needs to be rewritten.
+			var rewritten = false; // In case the setting needs to be rewritten.
 			
 			// Booleans are written as "True"/"False", which Convert.ToBoolean reads back.
 			var writeLine = String.Join("=", settingName, newSetting.ToString());
@@ -107,13 +107,13 @@ namespace ZalviTro.Outlook.Lib
 				if (parsedSetting.Key == settingName)
 				{
 					newLines[i] = writeLine;
-					resized = true;
+					rewritten = true;
 					break;
 				}
 			}
 			
 			// The passed setting does not exist in the ini file. Add it.
-			if (!resized)
+			if (!rewritten)
 			{
 				Array.Resize(ref newLines, newLines.Length + 1);
 				newLines[newLines.Length - 1] = writeLine;

@@ -75,11 +75,11 @@ namespace ZalviTro.Outlook
                         // The drop-down item only supplies the label and the record Id as the tag;
                         // the button shown in the menu is a separate RibbonButton.
                         var menuItem = this.CreateNewItem(record);
-                        var sampleButton = this.Factory.CreateRibbonButton();
-                        sampleButton.Label = menuItem.Label;
-                        sampleButton.Tag = menuItem.Tag;
-                        sampleButton.Click += this.OnMenuItemChanged;
-                        this.email_list.Items.Add(sampleButton);
+                        var templateButton = this.Factory.CreateRibbonButton();
+                        templateButton.Label = menuItem.Label;
+                        templateButton.Tag = menuItem.Tag;
+                        templateButton.Click += this.OnMenuItemChanged;
+                        this.email_list.Items.Add(templateButton);
                     }
                 }
                 catch (Exception e)

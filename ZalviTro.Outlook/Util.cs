@@ -39,8 +39,8 @@ namespace ZalviTro.Outlook {
             // Only the first recipient is examined: the loop returns or throws on its first pass,
             // so later recipients are ignored.
             foreach (Outlook.Recipient recip in recips) {
-                var na = recip.AddressEntry?.DisplayType;
-                if (na == Outlook.OlDisplayType.olDistList || na == Outlook.OlDisplayType.olPrivateDistList)
+                var displayType = recip.AddressEntry?.DisplayType;
+                if (displayType == Outlook.OlDisplayType.olDistList || displayType == Outlook.OlDisplayType.olPrivateDistList)
                     throw new Exception("Cannot send tracked emails to contact groups.");
                 // Prefers the Exchange user's primary SMTP address, then the recipient's Address,
                 // then its Name; the Name can only pass the "@" check below when it is itself an
